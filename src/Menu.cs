@@ -334,9 +334,7 @@ public class menu : MonoBehaviour {
 	/// Changes the levels right.
 	/// </summary>
 	public void ChangeLevelsRight(){
-		// This bound lets currentPage reach maxLevel / numLevelPage, one past the last page index
-		// that the right arrow allows.
-		if (maxLevel / numLevelPage > currentPage) {
+		if (maxLevel / numLevelPage - 1 > currentPage) {
 			currentPage++;
 			ActivateDesactivateLevels (false);
 		}
