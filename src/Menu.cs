@@ -180,9 +180,9 @@ public class menu : MonoBehaviour {
 					child.gameObject.GetComponent<Button>().interactable = true;
 
 					// show test
-					Text[] children2 = child.GetComponentsInChildren<Text>(true);
-					foreach (Text child2 in children2) {
-						child2.gameObject.SetActive (true);
+					Text[] texts = child.GetComponentsInChildren<Text>(true);
+					foreach (Text text in texts) {
+						text.gameObject.SetActive (true);
 					}
 
 				}
@@ -190,9 +190,9 @@ public class menu : MonoBehaviour {
 				else {
 					child.gameObject.GetComponent<Button>().interactable = false;
 
-					Text[] children2 = child.GetComponentsInChildren<Text>(true);
-					foreach (Text child2 in children2) {
-						child2.gameObject.SetActive (false);
+					Text[] texts = child.GetComponentsInChildren<Text>(true);
+					foreach (Text text in texts) {
+						text.gameObject.SetActive (false);
 					}
 				}
 				levelNumber++;
