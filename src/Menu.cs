@@ -135,8 +135,7 @@ public class menu : MonoBehaviour {
 		// earned. Subtracting 48 turns the digit character into its number. A higher score, or a
 		// first score on a locked slot, overwrites it; e.g. level 3 with 2 stars replaces index 2.
 		if ((LevelToPlay[level] -48 < stars) || LevelToPlay[level] == '9') {
-			string tmp = LevelToPlay.Substring (0, level) + (stars).ToString () + LevelToPlay.Substring(level+1);
-			LevelToPlay = tmp;
+			LevelToPlay = LevelToPlay.Substring (0, level) + stars.ToString () + LevelToPlay.Substring(level+1);
 			PlayerPrefs.SetString ("Level", LevelToPlay);
 			PlayerPrefs.Save ();
 
